@@ -56,7 +56,7 @@ public class ArcadeSetting {
         StringReader reader = new StringReader(file.text);
         XmlReaderSettings settings = new XmlReaderSettings();
         settings.XmlResolver = null;
-        ArcadeSetting setting = null;
+        ArcadeSetting setting = serializer.Deserialize(XmlReader.Create(reader, settings)) as ArcadeSetting;
         reader.Close();
         return setting;
     }

@@ -39,8 +39,8 @@ public class Game : MonoBehaviour
     private Complexity _complexity = null; 
     // PRIVATE
     private bool _isend = false;
-    private App.LevelConfig _levelcnfg = null;
-    private FieldGenerator.Config _Gconfig = null;
+    private App.LevelConfig _levelcnfg;
+    private FieldGenerator.Config _Gconfig;
     private bool _isDeadlineStart = false;
     private bool _isArcadeTimer = false;
     private int _numberOfShots = 0;
