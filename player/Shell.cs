@@ -20,9 +20,11 @@ namespace CandyPlayer
             return 0;
         }
 
-        public static string FindAssets()
+        public static string FindAssets() { return FindAssetsFrom(Directory.GetCurrentDirectory()); }
+
+        public static string FindAssetsFrom(string start)
         {
-            for (var dir = new DirectoryInfo(Directory.GetCurrentDirectory()); dir != null; dir = dir.Parent)
+            for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
                 if (Directory.Exists(Path.Combine(dir.FullName, "Assets"))) return Path.Combine(dir.FullName, "Assets");
             throw new DirectoryNotFoundException("Assets");
         }

@@ -84,6 +84,7 @@ public class GooglePlay : MonoBehaviour {
 	}
 
 	public void SynchAchiev() {
+		Social.LoadAchievements(_OnAchievLoaded);
 	}
 
 	public void UpdateService() {

@@ -5,7 +5,7 @@ public class LevelLoader : MonoBehaviour
     /// <summary>
     /// Each line is one row, with one digit per cell giving the colour. The last character of each
     /// line is dropped, so every line, the final one included, needs a trailing character such as
-    /// '\r'. The width comes from the first line.
+    /// '\r', which TestPuzzle writes on every platform. The width comes from the first line.
     /// </summary>
     public static int[,] LoadPuzzle(string file)
     {

@@ -138,6 +138,8 @@ public class TestPuzzle : Gartera.Testable
 		int rows = field.GetLength (0);
 		int CPR = field.GetLength (1);
 		StreamWriter _sw = new StreamWriter (path);
+		// LevelLoader drops the last character of each line, so lines end in CRLF on every platform.
+		_sw.NewLine = "\r\n";
 		for (int r = 0; r < rows; ++r)
 		{
 			_str = string.Empty;

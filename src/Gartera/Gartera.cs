@@ -75,13 +75,15 @@ namespace Gartera
         }
 
         /// <summary>
-        /// Draws a key with a chance proportional to its weight.
+        /// Draws a key with a chance proportional to its weight; when no weight is above zero, any key.
         /// </summary>
         public static int AbsProb(Dictionary<int, float> weights)
         {
             float total = 0;
             foreach (var item in weights)
                 total += item.Value;
+            if (total <= 0)
+                return Rand(new List<int>(weights.Keys).ToArray());
             float r = UnityEngine.Random.value * total;
             int last = 0;
             foreach (var item in weights)
