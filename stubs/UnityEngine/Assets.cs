@@ -85,14 +85,9 @@ namespace UnityEngine
     public class Animation : Behaviour
     {
         private Dictionary<string, AnimationClip> _clips = new Dictionary<string, AnimationClip>();
-        public string playing { get; private set; }
         public void AddClip(AnimationClip clip, string newName) { _clips[newName] = clip; }
-        public bool Play(string animation)
-        {
-            playing = _clips.ContainsKey(animation) ? animation : null;
-            return playing != null;
-        }
-        public void Stop() { playing = null; }
+        public bool Play(string animation) { return _clips.ContainsKey(animation); }
+        public void Stop() { }
         internal protected override void Cloned() { _clips = new Dictionary<string, AnimationClip>(_clips); }
     }
 
@@ -128,9 +123,7 @@ namespace UnityEngine
     // An orthographic camera on a screen of pixelWidth x pixelHeight.
     public class Camera : Behaviour
     {
-        public float orthographicSize { get; set; } = 8;
-        public int pixelWidth { get; set; } = 480;
-        public int pixelHeight { get; set; } = 800;
+        private const float orthographicSize = 8, pixelWidth = 480, pixelHeight = 800;
 
         public static Camera main { get { return EngineHost.All<Camera>().FirstOrDefault(c => c.gameObject.activeInHierarchy); } }
 

@@ -111,7 +111,7 @@ namespace UnityEngine
                 Physics2D.Step(0.02f);
                 Starts();
             }
-            Input.down = Input.held = _press;
+            Input.down = _press;
             _press = false;
             Each("Update");
             Resume(false);
@@ -120,7 +120,7 @@ namespace UnityEngine
                 invokes.Remove(inv);
                 if (inv.owner != null) Call(inv.owner, inv.method, null);
             }
-            Input.down = Input.held = false;
+            Input.down = false;
             Resume(true);
             foreach (var obj in pendingDestroy.ToList()) DestroyNow(obj);
             pendingDestroy.Clear();
@@ -329,10 +329,9 @@ namespace UnityEngine
 
     public static class Input
     {
-        internal static bool down, held;
+        internal static bool down;
         public static Vector3 mousePosition { get; internal set; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
-        public static bool GetMouseButton(int button) { return button == 0 && held; }
-        public static void ResetInputAxes() { down = held = false; }
+        public static void ResetInputAxes() { down = false; }
     }
 }

@@ -19,9 +19,6 @@ namespace UnityEngine
             return an || bn ? an && bn : ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) { return !(a == b); }
-        public static implicit operator bool(Object o) { return o != null; }
-        public override bool Equals(object o) { return o is Object other ? this == other : o == null && destroyed; }
-        public override int GetHashCode() { return base.GetHashCode(); }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)EngineHost.Clone(original); }
         public static void Destroy(Object obj) { EngineHost.pendingDestroy.Add(obj); }
