@@ -234,14 +234,14 @@ public class App : MonoBehaviour {
     }
 
     /// <summary>
-    /// Keeps the puzzle level within the min and max fields; the upper bound is checked first, so
-    /// if min exceeds max the result is min.
+    /// Keeps the puzzle level within the max field, and in test mode within the min field too; the
+    /// upper bound is checked first, so if min exceeds max the result is min.
     /// </summary>
     private void _SetNextPazzle() {
         if(_levelCnfg.level > _maxPazzleLevel) {
             _levelCnfg.level = _maxPazzleLevel;
         }
-        if(_levelCnfg.level < _minPazzleLevelForTest) {
+        if(_istest && _levelCnfg.level < _minPazzleLevelForTest) {
             _levelCnfg.level = _minPazzleLevelForTest;
         }
     }

@@ -244,16 +244,16 @@ public class CandyField : MonoBehaviour
     /// </summary>
     public void ClearField(bool testmode = false)
     {
-        while (gameObject.transform.childCount != 0)
+        for (int i = gameObject.transform.childCount - 1; i >= 0; i--)
         {
-            DestroyRow(gameObject.transform.childCount - 1, testmode);
+            DestroyRow(i, testmode);
         }
     }
 
     public void DestroyRow(int number, bool testmode = false)
     {
-        // Destroy only takes effect at the end of the frame, which would leave childCount
-        // unchanged and make ClearField loop forever; tests therefore use DestroyImmediate.
+        // Destroy only takes effect at the end of the frame and leaves childCount unchanged until
+        // then; tests use DestroyImmediate.
         if (testmode)
         {
             DestroyImmediate(gameObject.transform.GetChild(number).gameObject);
@@ -276,7 +276,7 @@ public class CandyField : MonoBehaviour
         }
         if (pos.x == transform.childCount)
         {
-            SetRow(CreateRow(YMem.Set<int>(new int[_game.complexity.CPR+1], 0), _game.locationCnfg), _game.locationCnfg);
+            SetRow(CreateRow(YMem.Set<int>(new int[_game.complexity.CPR], 0), _game.locationCnfg), _game.locationCnfg);
             _field.Add(YMem.CreateList1<int>(_game.complexity.CPR+1, 0));
         }
         _SetCandyAtRow(transform.GetChild(pos.x).gameObject, pos.y, candy.GetComponent<Candy>());

@@ -249,7 +249,7 @@ public class LocalData : MonoBehaviour {
     private void _LoadFromXML()
     {
         XmlSerializer serializer = new XmlSerializer(typeof(PlayerData));
-        StreamReader reader = new StreamReader(GamePath.GetDataPath(xmlsave));
+        using StreamReader reader = new StreamReader(GamePath.GetDataPath(xmlsave));
         XmlReaderSettings settings = new XmlReaderSettings();
         settings.XmlResolver = null;
         _data = serializer.Deserialize(XmlReader.Create(reader, settings)) as PlayerData;

@@ -156,7 +156,7 @@ public class TestPuzzle : Gartera.Testable
 	{
 		string path = Application.dataPath + "/Game/Game/Resources/Puzzle/Levels/" + _loadFile + ".txt";
 
-		StreamReader _sr = new StreamReader (path);
+		using StreamReader _sr = new StreamReader (path);
 		string _str = string.Empty;
 
 		while (!_sr.EndOfStream)

@@ -32,6 +32,11 @@ public class PlayTests
         Assert.Equal((3, 4, 4), (Play.Game.complexity.colors, Play.Game.complexity.rows, Play.Game.complexity.visibleRows));
         Assert.Equal(7.5f, Play.FieldRoot.localPosition.y, 3);
         Assert.Contains("label PuzzleTop/Level 1\n", Play.Do("show"));
+        // Cleared in play, the rows go at the frame's end.
+        var game = Play.Game;
+        Assert.True(System.Threading.Tasks.Task.Run(() => game.ClearField()).Wait(5000));
+        Play.Do("wait 0.02");
+        Assert.Equal(0, Play.Field.transform.childCount);
     }
 
     [Fact]
