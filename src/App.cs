@@ -41,7 +41,7 @@ public class App : MonoBehaviour {
     private static bool _staticInit = false;
     private LevelConfig _levelCnfg;
     private bool _istest = true;
-    private string str = "err ";
+    private string _error = "err ";
 
     public bool istest {
         get { return _istest; }
@@ -78,8 +78,8 @@ public class App : MonoBehaviour {
 
 
     /// <summary>
-    /// Any exception here is swallowed into str, so a failure part way leaves later steps such as
-    /// auth waiting and the menu load unrun.
+    /// Any exception here is swallowed into _error, so a failure part way leaves later steps such
+    /// as auth waiting and the menu load unrun.
     /// </summary>
     void Awake () {
         try {
@@ -92,7 +92,7 @@ public class App : MonoBehaviour {
             _googlePlay.Initialize();
             StartCoroutine(WaitingForAuth());
         } catch (System.Exception e) {
-            str += e.Message;
+            _error += e.Message;
         }
     }
 	

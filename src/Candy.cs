@@ -111,9 +111,9 @@ public class Candy : MonoBehaviour {
         _isempty = false;
     }
 
-    private void _SetSprite(SpriteRenderer sprite, Texture2D texture)
+    private void _SetSprite(SpriteRenderer spriteRenderer, Texture2D texture)
     {
-        sprite.sprite = Sprite.Create(texture,
+        spriteRenderer.sprite = Sprite.Create(texture,
                         new Rect(0, 0, texture.width, texture.height),
                         new Vector2(0.5f, 0.5f));
     }
@@ -136,12 +136,12 @@ public class Candy : MonoBehaviour {
     /// </summary>
     private static void InitCandiesTextures()
     {
-        object[] rows = Resources.LoadAll("Candies");
-        _candies = new Texture2D[rows.Length/2];
+        object[] assets = Resources.LoadAll("Candies");
+        _candies = new Texture2D[assets.Length/2];
 
-        for (int j = 0; j < rows.Length; j += 2)
+        for (int j = 0; j < assets.Length; j += 2)
         {
-            _candies[j/2] = (Texture2D)rows[j];
+            _candies[j/2] = (Texture2D)assets[j];
         }
     }
 }

@@ -158,20 +158,20 @@ public class CandyField : MonoBehaviour
         UnityEngine.Object[] _materials = Resources.LoadAll("Candies");
         GameObject candy_pref = Resources.Load<GameObject>("Game/Candy");
         GameObject candy;
-        GameObject row_pref = Resources.Load<GameObject>("Game/Row");
+        GameObject row = Resources.Load<GameObject>("Game/Row");
         float pos = locationCnfg.startPosAtRow;
-        row_pref = Instantiate(row_pref);
+        row = Instantiate(row);
         for (int i = 0; i < candiesNum.Length; i++)
         {
             int n = candiesNum[i];
             if (n != 0)
-                row_pref.GetComponent<CandyRow>().nCandies++;
-            _SetCandy(row_pref, pos, candy = Instantiate(candy_pref));
+                row.GetComponent<CandyRow>().nCandies++;
+            _SetCandy(row, pos, candy = Instantiate(candy_pref));
             _SetCandyColor(candy, n);
             candy.GetComponent<Candy>().column = i;
             pos += locationCnfg.betweenCells;
         }
-        return row_pref;
+        return row;
     }
 
     private void RemoveEmptyRows()

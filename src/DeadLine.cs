@@ -40,7 +40,7 @@ public class DeadLine : MonoBehaviour {
     private bool _IsCandy(Collider2D other)
     {
         Candy candy = other.gameObject.GetComponent<Candy>();
-        ActiveCandy c2 = other.gameObject.GetComponent<ActiveCandy>();
-        return candy != null && c2 == null;
+        ActiveCandy activeCandy = other.gameObject.GetComponent<ActiveCandy>();
+        return candy != null && activeCandy == null;
     }
 }

@@ -126,11 +126,11 @@ public class LocalData : MonoBehaviour {
         _fields.Add(DataType.BEST_SCORE, new RegistryFieldInt("BestScore"));
 
 		// key placeholder
-		byte[] cbytes = new byte[24] {1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, 21, 22, 23, 24 };
+		byte[] key = new byte[24] {1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, 21, 22, 23, 24 };
 		// IV placeholder
-		byte[] dbytes = new byte[8] {1, 2, 3, 4, 5, 6, 7, 8};
+		byte[] iv = new byte[8] {1, 2, 3, 4, 5, 6, 7, 8};
 		// Saves made with one key and IV only decrypt with the same pair.
-		_dataEncryptor = new DataEncryptor(cbytes, dbytes);
+		_dataEncryptor = new DataEncryptor(key, iv);
 	}
 
 
