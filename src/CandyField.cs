@@ -155,7 +155,6 @@ public class CandyField : MonoBehaviour
     /// </summary>
     public GameObject CreateRow(int[] candiesNum, Game.LocationConfig locationCnfg)
     {
-        UnityEngine.Object[] _materials = Resources.LoadAll("Candies");
         GameObject candy_pref = Resources.Load<GameObject>("Game/Candy");
         GameObject candy;
         GameObject row = Resources.Load<GameObject>("Game/Row");
@@ -369,7 +368,6 @@ public class CandyField : MonoBehaviour
         newCandy.transform.parent = transform.GetChild(0);
         int column = 0;
         float lcan = newCandy.transform.localPosition.x; // локальное положение шара
-        float leftpos = 0;
         Game.LocationConfig local = _game.locationCnfg;
         if (lcan <= local.startPosAtRow)
             column = 0;
@@ -379,7 +377,7 @@ public class CandyField : MonoBehaviour
         {
             // Column k covers x up to startPosAtRow + (k + 0.5) * betweenCells; with the defaults,
             // x = -0.3 gives column 1.
-            while (lcan > (leftpos = (column+0.5f)*local.betweenCells+local.startPosAtRow))
+            while (lcan > (column+0.5f)*local.betweenCells+local.startPosAtRow)
                 column++;
         }
         _point.y = column;

@@ -223,7 +223,7 @@ public class Game : MonoBehaviour
             _isArcadeTimer = true;
             // Arcade mode sinks the field by step/_steps every speed/_steps seconds, a full step
             // per speed seconds. The flag ensures only one timer runs at a time.
-            StartCoroutine(_ArcadeGoDown((float)_complexity.speed/(float)_steps));
+            StartCoroutine(_ArcadeGoDown((float)_complexity.speed/_steps));
         }
     }
 

@@ -23,8 +23,6 @@ public class GamePath : MonoBehaviour {
     /// Joins the file name to the persistent data folder with the platform separator.
     /// </summary>
     public static string GetDataPath(string file) {
-        string str = string.Empty;
-        str = Application.persistentDataPath + Path.DirectorySeparatorChar + file;
-        return str;
+        return Application.persistentDataPath + Path.DirectorySeparatorChar + file;
     }
 }

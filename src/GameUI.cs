@@ -111,8 +111,7 @@ public class GameUI : MonoBehaviour
         // On first run sound defaults to on. Any stored value other than 1 counts as off.
         if (!PlayerPrefs.HasKey(soundkey))
             PlayerPrefs.SetInt(soundkey, 1);
-        int sk = PlayerPrefs.GetInt(soundkey);
-        if (sk == 1)
+        if (PlayerPrefs.GetInt(soundkey) == 1)
             SoundOn();
         else
             SoundOff();

@@ -97,7 +97,7 @@ public class GooglePlay : MonoBehaviour {
 	public void SendToLeaderboard(CandyLeaderboard.Type type, int value) {
 		// Throws if no leaderboard of that type was configured; the result of the report is
 		// ignored.
-		Social.ReportScore((long)value, _leaderBoardsByType[type].id, (bool success) => {});
+		Social.ReportScore(value, _leaderBoardsByType[type].id, (bool success) => {});
 	}
 
 
@@ -127,7 +127,7 @@ public class GooglePlay : MonoBehaviour {
 	}
 
 	private void _OnAchievLoaded(UnityEngine.SocialPlatforms.IAchievement[] iachs) {
-		GooglePlayGames.BasicApi.Achievement[] achievs = (GooglePlayGames.BasicApi.Achievement[])(object)iachs;
+		GooglePlayGames.BasicApi.Achievement[] achievs = (GooglePlayGames.BasicApi.Achievement[])iachs;
 		foreach (GooglePlayGames.BasicApi.Achievement achiev in achievs) {
 			if (_achIds.ContainsKey(achiev.Id)) {
 				CandyAchievement candyAchiev = (CandyAchievement)_achIds[achiev.Id];

@@ -86,7 +86,6 @@ public class TestPuzzle : Gartera.Testable
     private void _AddRows()
     {
         GameObject _newRow = null;
-        Vector3 _newPos = Vector3.zero;
         for (int i = _field.transform.childCount; i < _curNRows; ++i)
         {
             _newRow = _game.CreateRow (YMem.Set(new int[_CPR], 0));
@@ -180,7 +179,7 @@ public class TestPuzzle : Gartera.Testable
 			for (int c = 0; c < CPR; ++c)
 			{
 				// 48 is the character code of '0', so '7' becomes 7.
-				field[r, c] = (int)_rows[r][c]-48;
+				field[r, c] = _rows[r][c]-48;
 			}
 		}
 		_sr.Close ();
