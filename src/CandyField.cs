@@ -424,7 +424,7 @@ public class CandyField : MonoBehaviour
             return false;
         Queue<Point> q = _GetDestroyedCandies(r, c);
         // Same-colour groups of three or more, the new candy included, are popped.
-        return q.Count >= 3;
+        return q.Count >= _destroyNumber;
     }
 
     /// <summary>
