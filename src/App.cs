@@ -78,8 +78,8 @@ public class App : MonoBehaviour {
 
 
     /// <summary>
-    /// Any exception here is swallowed into _error, so a failure part way leaves later steps such
-    /// as auth waiting and the menu load unrun.
+    /// Any exception here is swallowed into _error, so a failure part way leaves later steps such as
+    /// auth waiting and the menu load unrun.
     /// </summary>
     void Awake () {
         try {
